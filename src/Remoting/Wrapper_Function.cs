@@ -1,0 +1,5 @@
+namespace Remoting
+{
+    public delegate void Wrapper_Function(object sender, object msg);
+    
+}
