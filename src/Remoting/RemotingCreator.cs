@@ -116,8 +116,8 @@ namespace Remoting
                         try
                         {
 
-                            string path = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\SNSAgent.exe";
-                            path = path.Replace("file:\\", "");
+                            string path = System.IO.Path.GetDirectoryName(new Uri(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath);
+                            path = System.IO.Path.Combine(path, "SNSAgent.exe");
                             Process pro = System.Diagnostics.Process.Start(path);
                             System.Threading.Thread.Sleep(1000);
 
@@ -207,7 +207,7 @@ namespace Remoting
 
                 if (chan != null)
                 {
-                    ChannelServices.RegisterChannel(chan, true);
+                    ChannelServices.RegisterChannel(chan, typeof(ISecurableChannel).IsInstanceOfType(chan));
                 }
 
             }
@@ -250,10 +250,10 @@ namespace Remoting
 
                 if (chan != null)
                 {
-                    ChannelServices.RegisterChannel(chan, true);
+                    ChannelServices.RegisterChannel(chan, typeof(ISecurableChannel).IsInstanceOfType(chan));
                 }
 
-                remoting = (RemotingInterface)Activator.GetObject(typeof(RemotingInterface), "Ipc://" + Environment.UserName + " SNS/SNSRemoting");
+                remoting = (RemotingInterface)Activator.GetObject(typeof(RemotingInterface), "ipc://" + Environment.UserName + " SNS/SNSRemoting");
 
             }
             catch (RemotingException rex)
