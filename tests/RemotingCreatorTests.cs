@@ -1,8 +1,12 @@
 namespace Remoting.Tests
 {
     using System;
+    using System.Collections;
     using System.Collections.Generic;
     using System.Diagnostics;
+    using System.Runtime.Remoting;
+    using System.Runtime.Remoting.Channels;
+    using System.Runtime.Remoting.Channels.Ipc;
     using System.Threading;
     using System.Threading.Tasks;
     using Xunit;
@@ -67,6 +71,32 @@ namespace Remoting.Tests
                 remoting.DeleteConnection();
             }
             Assert.True(AgentGone());
+        }
+
+        [Fact]
+        public void WhileAnotherServerHoldsTheAgentsPortConnectToServiceGivesUpAndCreateServerRemotingFails()
+        {
+            Assert.True(AgentGone());
+
+            IDictionary props = new Hashtable();
+            props["name"] = "holder";
+            props["portName"] = Environment.UserName + " SNS";
+            IpcChannel holder = new IpcChannel(props, null, null);
+            ChannelServices.RegisterChannel(holder, false);
+            SNSAgentHandler handler = new SNSAgentHandler();
+            try
+            {
+                Task<RemotingInterface> connecting = Task.Run(() => new RemotingCreator().ConnectToService("SNSGadgetIPC", (Wrapper_Function)((sender, msg) => { })));
+                Assert.True(connecting.Wait(TimeSpan.FromSeconds(30)), "ConnectToService kept starting agents");
+                Assert.Null(connecting.Result);
+
+                Assert.False(new RemotingCreator().CreateServerRemoting(handler, typeof(RemotingInterface)));
+            }
+            finally
+            {
+                RemotingServices.Disconnect(handler);
+                ChannelServices.UnregisterChannel(holder);
+            }
         }
 
         [Fact]

@@ -32,7 +32,7 @@ namespace Remoting
         /// Created by client side.
         /// Creates a client interface which object call other process remotingly.
         /// If server side does not exist, then the client side will spawn a new server
-        /// side process.
+        /// side process, and gives up with null when none answers after five tries.
         /// </summary>
         /// <param name="channelName">The channel name of that concurrent process</param>
         /// <param name="wrapperFunction">The event function pointer</param>
@@ -111,7 +111,7 @@ namespace Remoting
                 catch (RemotingException rex)
                 {
                     remoting = null;
-                    while (remoting == null)
+                    for (int tries = 0; remoting == null && tries < 5; tries++)
                     {
                         try
                         {
@@ -119,6 +119,7 @@ namespace Remoting
                             string path = System.IO.Path.GetDirectoryName(new Uri(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath);
                             path = System.IO.Path.Combine(path, "SNSAgent.exe");
                             Process pro = System.Diagnostics.Process.Start(path);
+                            if (pro != null) pro.Dispose();
                             System.Threading.Thread.Sleep(1000);
 
                             remoting = CreateClientRemoting(channelName);
@@ -213,6 +214,7 @@ namespace Remoting
             }
             catch (Exception ex)
             {
+                flag = false;
             }
             return flag;
         }
