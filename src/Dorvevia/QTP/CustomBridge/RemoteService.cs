@@ -156,6 +156,7 @@ namespace Dorvevia.QTP.CustomBridge
                 Microsoft.Win32.RegistryKey reg = Microsoft.Win32.Registry.CurrentUser;
                 reg = reg.OpenSubKey("Software\\Dorvevia Interactive\\QuickTest Professional\\MicTest\\Packages\\SwfPackage\\CustSupport");
                 string priority = reg != null ? reg.GetValue("ChannelPriority", "10").ToString() : "10";
+                if (reg != null) reg.Close();
                 string priorityobj = priority;
                 dictProperties["priority"] = priorityobj;
                 
@@ -168,7 +169,7 @@ namespace Dorvevia.QTP.CustomBridge
                 }
                 catch (Exception e)
                 {
-                    if (e is InvalidCastException)
+                    if (e.InnerException is InvalidCastException)
                     {
 						// The channel doesn't understand the priority property,
 						// so remove the priority property and retry again
