@@ -19,6 +19,7 @@ namespace Ixrivan.Remoting{
 		/// proxies.
 		/// </summary>
 		private static RemotingClient _instance;
+		private static readonly object _instanceLock=new object();
 		private IRemotingDatabase _database ;
 		private IRemotingReport _report;
 		private IRemotingProcess _process;
@@ -38,9 +39,10 @@ namespace Ixrivan.Remoting{
 		}
 		public static RemotingClient Instance{
 			get{
-				// The check and the assignment are not locked, so two threads arriving together
-				// can each build a client; the later one replaces the earlier.
-				if(_instance==null) _instance=new RemotingClient();
+				// Locked, so two threads arriving together share one client.
+				lock(_instanceLock){
+					if(_instance==null) _instance=new RemotingClient();
+				}
 				return _instance;
 			}
 		}
