@@ -1,9 +1,3 @@
-using System;
-using System.Collections.Generic;
-using System.Runtime.Remoting;
-using System.Runtime.Remoting.Channels.Ipc;
-using System.Diagnostics;
-
 namespace Remoting
 {
     using System;
@@ -40,7 +34,7 @@ namespace Remoting
         public RemotingInterface ConnectToService(string channelName, Delegate wrapperFunction)
         {
             RemotingInterface remoting = null;
-            Wrapper_Function todo = (Wrapper_Function)wrapperFunction;
+            Wrapper_Function handler = (Wrapper_Function)wrapperFunction;
             try
             {
                 remoting = CreateClientRemoting(channelName);
@@ -48,31 +42,31 @@ namespace Remoting
                 GotMsgEventWrapper h = new GotMsgEventWrapper();
                 if (channelName == "PhotoGadgetIPC")
                 {
-                    h.PhotoGadgetGotMsgEventFunction += new PhotoGadgetGotMsgEventHandler(todo);
+                    h.PhotoGadgetGotMsgEventFunction += new PhotoGadgetGotMsgEventHandler(handler);
                 }
                 else if (channelName == "SNSGadgetIPC")
                 {
-                    h.SNSGadgetGotMsgEventFunction += new SNSGadgetGotMsgEventHandler(todo);
+                    h.SNSGadgetGotMsgEventFunction += new SNSGadgetGotMsgEventHandler(handler);
                 }
                 else if (channelName == "PhotoShareIPC")
                 {
-                    h.PhotoShareGotMsgEventFunction += new PhotoShareGotMsgEventHandler(todo);
+                    h.PhotoShareGotMsgEventFunction += new PhotoShareGotMsgEventHandler(handler);
                 }
                 else if (channelName == "GadgetBoxIPC")
                 {
-                    h.GadgetBoxGotMsgEventFunction += new GadgetBoxGotMsgEventHandler(todo);
+                    h.GadgetBoxGotMsgEventFunction += new GadgetBoxGotMsgEventHandler(handler);
                 }
                 else if (channelName == "SNSPBSettingsIPC")
                 {
-                    h.SNSPBSettingsGotMsgEventFunction += new SNSPBSettingsGotMsgEventHandler(todo);
+                    h.SNSPBSettingsGotMsgEventFunction += new SNSPBSettingsGotMsgEventHandler(handler);
                 }
                 else if (channelName == "SNSBarSettingsIPC")
                 {
-                    h.SNSBarSettingsGotMsgEventFunction += new SNSBarSettingsGotMsgEventHandler(todo);
+                    h.SNSBarSettingsGotMsgEventFunction += new SNSBarSettingsGotMsgEventHandler(handler);
                 }
                 else if (channelName == "FirstRunWizardIPC")
                 {
-                    h.FirstRunWizardGotMsgEventFunction += new FirstRunWizardGotMsgEventHandler(todo);
+                    h.FirstRunWizardGotMsgEventFunction += new FirstRunWizardGotMsgEventHandler(handler);
                 }
                 try
                 {
