@@ -118,9 +118,7 @@ namespace Remote
 
 		public string CommonTransReturn(string type, string content)
 		{
-			string s;
-			s = ev_CommonTransReturn( type, content);
-			return s;
+			return ev_CommonTransReturn( type, content);
 		}
 
 		public void CallRtDataHandler(devRTData aDevRTData)
