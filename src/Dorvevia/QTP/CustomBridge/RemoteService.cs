@@ -60,7 +60,7 @@ namespace Dorvevia.QTP.CustomBridge
             CreateChannel();
             try
             {
-                ObjRef r = RemotingServices.Marshal(obj, name);
+                RemotingServices.Marshal(obj, name);
             }
             catch (Exception exp)
             {
@@ -74,7 +74,6 @@ namespace Dorvevia.QTP.CustomBridge
 			// then there would be two urls, in this case you can figure the machine
 			// name by comparing against system name
             string retUrl = urls[0];
-            StringBuilder sb = new StringBuilder();
             return retUrl;
         }
 
@@ -99,7 +98,7 @@ namespace Dorvevia.QTP.CustomBridge
             }
 #endregion
 
-            bool result = RemotingServices.Disconnect(obj);
+            RemotingServices.Disconnect(obj);
         }
 
         public static void CleanUp()
@@ -126,7 +125,7 @@ namespace Dorvevia.QTP.CustomBridge
             if (m_SysRemotingAsm == null)
             {
                 // Remoting assembly not loaded yet, the constructor loads it and creates the channel
-                RemoteService remSvc = new RemoteService();
+                new RemoteService();
                 return;
             }
 
@@ -145,7 +144,7 @@ namespace Dorvevia.QTP.CustomBridge
                 Type clProv = clProvider.GetType();
                 Type svProv = svProvider.GetType();
                 Type[] tcpArgTypes = { dictProperties.GetType(), clProv, svProv };
-                System.Reflection.ConstructorInfo rm8_1 = tcp.GetConstructor(tcpArgTypes);
+                System.Reflection.ConstructorInfo tcpConstructor = tcp.GetConstructor(tcpArgTypes);
 
                 dictProperties["port"] = port;
                 dictProperties["name"] = "QtpChannel";
@@ -157,14 +156,13 @@ namespace Dorvevia.QTP.CustomBridge
                 reg = reg.OpenSubKey("Software\\Dorvevia Interactive\\QuickTest Professional\\MicTest\\Packages\\SwfPackage\\CustSupport");
                 string priority = reg != null ? reg.GetValue("ChannelPriority", "10").ToString() : "10";
                 if (reg != null) reg.Close();
-                string priorityobj = priority;
-                dictProperties["priority"] = priorityobj;
+                dictProperties["priority"] = priority;
                 
 
                 object[] args = { dictProperties, clProvider, svProvider };
                 try
                 {
-					m_Channel = rm8_1.Invoke(args);
+					m_Channel = tcpConstructor.Invoke(args);
                     bRetry = false;
                 }
                 catch (Exception e)
@@ -175,7 +173,7 @@ namespace Dorvevia.QTP.CustomBridge
 						// so remove the priority property and retry again
 						e.ToString();
                         dictProperties.Remove("priority");
-                        m_Channel = rm8_1.Invoke(args);
+                        m_Channel = tcpConstructor.Invoke(args);
                         break;
                     }
                     dictProperties["port"] = ++port;
