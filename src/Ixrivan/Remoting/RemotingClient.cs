@@ -62,7 +62,7 @@ namespace Ixrivan.Remoting{
 		}
 		public DataTable QueryTable (string dbtype, string connectstring ,string sqlText , ArrayList pars)
 		{
-			DataSet ds=_database.QueryDataSet(dbtype, connectstring ,sqlText,pars as ArrayList);
+			DataSet ds=_database.QueryDataSet(dbtype, connectstring ,sqlText,pars);
 			// A null DataSet from the server counts as failure, and the SQL text is put in the
 			// message; a DataSet with no tables still throws on Tables[0].
 			if(ds==null)
@@ -143,7 +143,7 @@ namespace Ixrivan.Remoting{
 		public DataView DbCmdQuery(long processid,string sqlText, ArrayList pars)
 		{
 			
-			DataSet ds =_database.DbCmdQuery(processid,sqlText,pars as ArrayList);
+			DataSet ds =_database.DbCmdQuery(processid,sqlText,pars);
 			if(ds==null)	throw new Exception("[ERROR] in: "+sqlText);
 			return ds.Tables[0].DefaultView;
 		}
